@@ -41,7 +41,7 @@ namespace AbbyyOCR
                 ProcessingSettings processingSettings = GetProcessingSettings();
                 RestServiceClient restClient = new RestServiceClient();
                 restClient.IsSecureConnection = true;
-                restClient.ServerUrl = "https://cloud.ocrsdk.com/";
+                restClient.ServerUrl = Properties.Settings.Default.ServerUrl;
                 restClient.Proxy = WebRequest.GetSystemWebProxy();
                 restClient.RequestAuthSetup = new BasicRequestAuthSetup();
                 restClient.ApplicationId = "<application-id>";
