@@ -53,7 +53,6 @@ namespace OcrServer
         static void Answer(HttpListenerContext context)
         {
             HttpListenerRequest request = context.Request;
-            string id = request.QueryString["taskId"];
             byte[] body;
             try
             {
@@ -61,7 +60,7 @@ namespace OcrServer
                 if (path.StartsWith("result/"))
                     body = File.ReadAllBytes(Path.Combine(folder, Path.GetFileName(path) + ".xml"));
                 else
-                    body = JsonSerializer.SerializeToUtf8Bytes(Act(path, id, request));
+                    body = JsonSerializer.SerializeToUtf8Bytes(Act(path, request));
             }
             catch (Exception e)
             {
@@ -72,8 +71,9 @@ namespace OcrServer
             context.Response.Close();
         }
 
-        static OcrTask Act(string path, string id, HttpListenerRequest request)
+        static OcrTask Act(string path, HttpListenerRequest request)
         {
+            string id = request.QueryString["taskId"];
             switch (path)
             {
                 case "upload":

@@ -36,7 +36,13 @@ namespace AbbyyOCR.Tests
 
     public class OcrJobTests : IClassFixture<OcrServerFixture>
     {
-        readonly string folder = Directory.CreateTempSubdirectory("abbyyocr-test").FullName;
+        readonly string folder, resultFile;
+
+        public OcrJobTests()
+        {
+            folder = Directory.CreateTempSubdirectory("abbyyocr-test").FullName;
+            resultFile = Path.Combine(folder, "result.json");
+        }
 
         internal static Process StartDotnet(bool readOutput, string program, params string[] arguments)
         {
@@ -62,7 +68,6 @@ namespace AbbyyOCR.Tests
         [Fact]
         public void TurnsBothLinesOfAnImageIntoYandexVisionJson()
         {
-            string resultFile = Path.Combine(folder, "result.json");
             RunAbbyyOcr(Path.Combine(AppContext.BaseDirectory, "twolines.png"), resultFile, "eng+rus");
 
             List<JsonYandexVision.Line> lines = ReadLines(resultFile);
@@ -80,7 +85,6 @@ namespace AbbyyOCR.Tests
         [Fact]
         public void RecognisesEnglishWhenNoKnownLanguageIsGiven()
         {
-            string resultFile = Path.Combine(folder, "result.json");
             RunAbbyyOcr(Path.Combine(AppContext.BaseDirectory, "twolines.png"), resultFile, "deu");
 
             Assert.Equal("Quick brown fox", ReadLines(resultFile)[0].words[0].text);
@@ -89,7 +93,6 @@ namespace AbbyyOCR.Tests
         [Fact]
         public void WritesOnlyTheEndFileWhenTheImageIsMissing()
         {
-            string resultFile = Path.Combine(folder, "result.json");
             RunAbbyyOcr(Path.Combine(folder, "missing.png"), resultFile, "eng");
 
             Assert.True(File.Exists(Path.Combine(folder, ".end")));
