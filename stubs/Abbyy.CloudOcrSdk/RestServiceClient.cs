@@ -17,7 +17,7 @@ using System.Text.Json.Serialization;
 
 namespace Abbyy.CloudOcrSdk
 {
-    public enum TaskStatus { Submitted, Queued, InProgress, Completed }
+    public enum TaskStatus { Submitted, Queued, InProgress, Completed, ProcessingFailed, Deleted, NotEnoughCredits }
 
     public enum OutputFormat { Xml }
 

@@ -4,7 +4,7 @@
 // It hands the recognition to Debian's tesseract (tesseract-ocr, tesseract-ocr-eng, tesseract-ocr-rus):
 // when processing starts, tesseract runs on the uploaded image in the background, the task reads as in
 // progress until it ends, then as completed with the URL of its result, FineReader 10 XML built from
-// tesseract's TSV output.
+// tesseract's TSV output, or as failed when tesseract cannot read the image.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 
@@ -25,8 +24,6 @@ namespace OcrServer
         public string Id { get; set; }
         public string Status { get; set; }
         public List<string> DownloadUrls { get; set; } = new List<string>();
-        [JsonIgnore]
-        public string Error { get; set; }
     }
 
     static class Program
@@ -90,10 +87,7 @@ namespace OcrServer
                     Task.Run(() => Recognize(task, languages));
                     return task;
                 case "status":
-                    task = tasks[id];
-                    if (task.Error != null)
-                        throw new InvalidOperationException(task.Error);
-                    return task;
+                    return tasks[id];
                 default:
                     throw new KeyNotFoundException("no such request: " + path);
             }
@@ -130,7 +124,8 @@ namespace OcrServer
             }
             catch (Exception e)
             {
-                task.Error = "recognition failed: " + e.Message;
+                Console.WriteLine("recognition of " + task.Id + " failed: " + e.Message);
+                task.Status = "ProcessingFailed";
             }
         }
 

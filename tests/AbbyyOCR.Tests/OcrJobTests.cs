@@ -98,5 +98,17 @@ namespace AbbyyOCR.Tests
             Assert.True(File.Exists(Path.Combine(folder, ".end")));
             Assert.False(File.Exists(resultFile));
         }
+
+        [Fact]
+        public void EndsWhenTheServiceFailsToRecogniseTheImage()
+        {
+            string notes = Path.Combine(folder, "notes.txt");
+            File.WriteAllText(notes, "not an image");
+
+            RunAbbyyOcr(notes, resultFile, "eng");
+
+            Assert.True(File.Exists(Path.Combine(folder, ".end")));
+            Assert.False(File.Exists(resultFile));
+        }
     }
 }

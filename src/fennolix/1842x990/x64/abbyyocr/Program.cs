@@ -52,7 +52,7 @@ namespace AbbyyOCR
                 while (true)
                 {
                     task = restClient.GetTaskStatus(task.Id);
-                    if (task.Status == TaskStatus.Completed)
+                    if (task.Status != TaskStatus.Submitted && task.Status != TaskStatus.Queued && task.Status != TaskStatus.InProgress)
                     {
                         break;
                     }
