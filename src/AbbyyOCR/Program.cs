@@ -66,19 +66,19 @@ namespace AbbyyOCR
                 var xml = AbbyyOCR.Serializer.Deserialize<AbbyyOCR.XML.Document>(File.ReadAllText(tempFile, Encoding.UTF8));
 
                 data.results = new List<AbbyyOCR.JsonYandexVision.Result>();
-                var object_ = new AbbyyOCR.JsonYandexVision.Result();
-                object_.results = new List<AbbyyOCR.JsonYandexVision.Result2>();
-                data.results.Add(object_);
-                var object2 = new AbbyyOCR.JsonYandexVision.Result2();
-                object2.textDetection = new AbbyyOCR.JsonYandexVision.TextDetection();
-                object2.textDetection.pages = new List<AbbyyOCR.JsonYandexVision.Page>();
-                object_.results.Add(object2);
-                var object3 = new AbbyyOCR.JsonYandexVision.Page();
-                object3.blocks = new List<AbbyyOCR.JsonYandexVision.Block>();
-                object2.textDetection.pages.Add(object3);
-                var object4 = new AbbyyOCR.JsonYandexVision.Block();
-                object4.lines = new List<AbbyyOCR.JsonYandexVision.Line>();
-                object3.blocks.Add(object4);
+                var result = new AbbyyOCR.JsonYandexVision.Result();
+                result.results = new List<AbbyyOCR.JsonYandexVision.Result2>();
+                data.results.Add(result);
+                var detectionResult = new AbbyyOCR.JsonYandexVision.Result2();
+                detectionResult.textDetection = new AbbyyOCR.JsonYandexVision.TextDetection();
+                detectionResult.textDetection.pages = new List<AbbyyOCR.JsonYandexVision.Page>();
+                result.results.Add(detectionResult);
+                var resultPage = new AbbyyOCR.JsonYandexVision.Page();
+                resultPage.blocks = new List<AbbyyOCR.JsonYandexVision.Block>();
+                detectionResult.textDetection.pages.Add(resultPage);
+                var resultBlock = new AbbyyOCR.JsonYandexVision.Block();
+                resultBlock.lines = new List<AbbyyOCR.JsonYandexVision.Line>();
+                resultPage.blocks.Add(resultBlock);
                 foreach (var block in xml.Page.Block)
                 {
                     if (block.Text == null)
@@ -91,26 +91,25 @@ namespace AbbyyOCR
                         {
                             foreach (var formatting in line.Formatting)
                             {
-                                var object5 = new AbbyyOCR.JsonYandexVision.Line();
-                                object5.words = new List<AbbyyOCR.JsonYandexVision.Word>();
-                                StringBuilder B = new StringBuilder();
-                                foreach (var syms in formatting.CharParams)
+                                var resultLine = new AbbyyOCR.JsonYandexVision.Line();
+                                resultLine.words = new List<AbbyyOCR.JsonYandexVision.Word>();
+                                StringBuilder wordText = new StringBuilder();
+                                foreach (var charParams in formatting.CharParams)
                                 {
-                                    B.Append((syms.Text ?? " "));
+                                    wordText.Append(charParams.Text ?? " ");
                                 }
-                                var object6 = new AbbyyOCR.JsonYandexVision.Word() { boundingBox = new AbbyyOCR.JsonYandexVision.BoundingBox3() { vertices = new List<JsonYandexVision.Vertex3>() }, text = B.ToString() };
-                                object6.boundingBox.vertices.Add(new AbbyyOCR.JsonYandexVision.Vertex3() { x = line.L, y = line.T });
-                                object6.boundingBox.vertices.Add(new AbbyyOCR.JsonYandexVision.Vertex3() { x = line.R, y = line.T });
-                                object6.boundingBox.vertices.Add(new AbbyyOCR.JsonYandexVision.Vertex3() { x = line.R, y = line.B });
-                                object6.boundingBox.vertices.Add(new AbbyyOCR.JsonYandexVision.Vertex3() { x = line.L, y = line.B });
-                                object5.words.Add(object6);
-                                object4.lines.Add(object5);
+                                var resultWord = new AbbyyOCR.JsonYandexVision.Word() { boundingBox = new AbbyyOCR.JsonYandexVision.BoundingBox3() { vertices = new List<JsonYandexVision.Vertex3>() }, text = wordText.ToString() };
+                                resultWord.boundingBox.vertices.Add(new AbbyyOCR.JsonYandexVision.Vertex3() { x = line.L, y = line.T });
+                                resultWord.boundingBox.vertices.Add(new AbbyyOCR.JsonYandexVision.Vertex3() { x = line.R, y = line.T });
+                                resultWord.boundingBox.vertices.Add(new AbbyyOCR.JsonYandexVision.Vertex3() { x = line.R, y = line.B });
+                                resultWord.boundingBox.vertices.Add(new AbbyyOCR.JsonYandexVision.Vertex3() { x = line.L, y = line.B });
+                                resultLine.words.Add(resultWord);
+                                resultBlock.lines.Add(resultLine);
                             }
                         }
                     }
                 }
-                var str = JsonConvert.SerializeObject(data);
-                File.WriteAllText(resultFile, str);
+                File.WriteAllText(resultFile, JsonConvert.SerializeObject(data));
             }
             catch
             { }
@@ -146,7 +145,7 @@ namespace AbbyyOCR
                 strings.Add("russian");
             if (strings.Count == 0)
                 return "english";
-            return String.Join(",", strings.ToArray());
+            return String.Join(",", strings);
         }
 
     }
